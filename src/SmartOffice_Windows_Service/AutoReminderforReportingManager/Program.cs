@@ -305,7 +305,7 @@ namespace AutoReminderforReportingManager
         {
             string connectionString = "";
 
-            string fpath = FileDirectory + "\\DatabaseSettings.txt";
+            string fpath = Path.Combine(FileDirectory, "DatabaseSettings.txt");
             string[] filelines = File.ReadAllLines(fpath);
             string EncryptData = "false";
             string Password = "";
