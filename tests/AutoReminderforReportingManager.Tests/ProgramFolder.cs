@@ -29,7 +29,8 @@ namespace AutoReminderforReportingManager.Tests
             {
                 Directory.CreateDirectory(Path.Combine(Folder, Path.GetRelativePath(output, dir)));
             }
-            foreach (string file in Directory.GetFiles(output, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith("SmartOffice.mdb")))
+            // Not the database or the logs that a run by hand left there.
+            foreach (string file in Directory.GetFiles(output, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith(".mdb") && !f.EndsWith("Log.txt")))
             {
                 File.Copy(file, Path.Combine(Folder, Path.GetRelativePath(output, file)));
             }

@@ -5,7 +5,7 @@ namespace AutoReminderforReportingManager.Tests
 {
     public class ReminderMailTests
     {
-        // Asha's reporting employee waits on a leave and an OD entry; Kiran's have all been approved;
+        // Asha's reporting employee waits on a leave and two OD entries; Kiran's have all been approved;
         // Nila has no email; Omar has left.
         private static string Rows(int smtpPort)
         {
@@ -16,7 +16,7 @@ INSERT INTO Employees VALUES (1,'M001','Asha Rao','asha@example.com','Working',1
   (7,'M007','Omar','omar@example.com','Left',1),(8,'E008','Sita','sita@example.com','Working',1);
 INSERT INTO EmployeeReportingManagers VALUES (2,1),(4,3),(6,5),(8,7);
 INSERT INTO EmployeeLeaveEntries VALUES (2,'Applied'),(4,'Approved'),(6,'Applied'),(8,'Applied');
-INSERT INTO EmployeeSpecialEntries VALUES (2,'Applied'),(4,'Approved');
+INSERT INTO EmployeeSpecialEntries VALUES (2,'Applied'),(2,'Applied'),(4,'Approved');
 INSERT INTO Settings VALUES ('Pending approvals for $$EmployeeCode$$ - $$EmployeeName$$','Dear Manager,
 Entries wait for your approval.','Regards
 HR');
@@ -35,7 +35,7 @@ INSERT INTO MailDetails VALUES ('hr@example.com','127.0.0.1'," + smtpPort + ",0,
                 Assert.Equal("asha@example.com", Assert.Single(mail.ToAddresses).Address);
                 Assert.Equal("Pending approvals for M001 - Asha Rao", mail.Subject);
                 Assert.Equal("Dear Manager,<br>Entries wait for your approval.<br><br>Regards<br>HR", mail.MessageParts[0].BodyData);
-                Assert.Contains("Pending approvals  Count - 2", program.Log("AutoReminderLog/AutoReminderLog.txt"));
+                Assert.Contains("Pending approvals  Count - 3", program.Log("AutoReminderLog/AutoReminderLog.txt"));
             }
         }
 
