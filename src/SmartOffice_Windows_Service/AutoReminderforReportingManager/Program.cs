@@ -49,7 +49,7 @@ namespace AutoReminderforReportingManager
             EmployeeSpecialEntryDAL odObj = new EmployeeSpecialEntryDAL();
             SettingsDAL settingObj = new SettingsDAL();
 
-            ManagerReminderDetails managerReminderDetailsOjb = settingObj.GetManagerReminderDetails();
+            ManagerReminderDetails managerReminderDetailsObj = settingObj.GetManagerReminderDetails();
             WriteLog("Got Manager Reminder Details");
             Maildetail maildetailObj = settingObj.GetMailSettingsDetails();
             WriteLog("Got Mail Settings");
@@ -80,17 +80,17 @@ namespace AutoReminderforReportingManager
                         string ToMailId = dr["Email"] == DBNull.Value ? "" : dr["Email"].ToString();
                         WriteLog("ToMailId - " + ToMailId);
                         if (string.IsNullOrWhiteSpace(ToMailId)) { continue; }
-                        if (string.IsNullOrWhiteSpace(managerReminderDetailsOjb.ManagerReminderSignature))
+                        if (string.IsNullOrWhiteSpace(managerReminderDetailsObj.ManagerReminderSignature))
                         {
-                            managerReminderDetailsOjb.ManagerReminderSignature = "";
+                            managerReminderDetailsObj.ManagerReminderSignature = "";
                         }
-                        string Signature = managerReminderDetailsOjb.ManagerReminderSignature.Replace("\n", "<br>");
+                        string Signature = managerReminderDetailsObj.ManagerReminderSignature.Replace("\n", "<br>");
                         WriteLog("Signature - " + Signature);
-                        string BodyTemplate = managerReminderDetailsOjb.ManagerReminderBody.Replace("\n", "<br>") + "<br><br>" + Signature;
+                        string BodyTemplate = managerReminderDetailsObj.ManagerReminderBody.Replace("\n", "<br>") + "<br><br>" + Signature;
                         WriteLog("BodyTemplate - " + BodyTemplate);
 
                         CommonFunction.SendmailString_Async(maildetailObj.email, maildetailObj.SMTPHost, Convert.ToInt16(maildetailObj.Port), Convert.ToBoolean(maildetailObj.EnableSSL), maildetailObj.SMTPUserName, maildetailObj.SMTPPassword, ToMailId,
-                            managerReminderDetailsOjb.ManagerReminderSubject.Replace("$$EmployeeCode$$", dr["EmployeeCode"].ToString()).Replace("$$EmployeeName$$", dr["EmployeeName"].ToString()), BodyTemplate, true);
+                            managerReminderDetailsObj.ManagerReminderSubject.Replace("$$EmployeeCode$$", dr["EmployeeCode"].ToString()).Replace("$$EmployeeName$$", dr["EmployeeName"].ToString()), BodyTemplate, true);
 
                         WriteLog("Mail Sent to - " + ToMailId);
                     }
@@ -134,15 +134,15 @@ namespace AutoReminderforReportingManager
                         {
                             string onlineDevices = "";
                             string offlineDevices = "";
-                            string dummyMailId = drr["email"].ToString();
+                            string ToMailId = drr["email"].ToString();
 
-                            if (!string.IsNullOrWhiteSpace(dummyMailId))
+                            if (!string.IsNullOrWhiteSpace(ToMailId))
                             {
                                 using (OleDbDataAdapter sda1 = new OleDbDataAdapter("Select * from Devices where DeviceId>5 and email=?", conn))
                                 {
                                     try
                                     {
-                                        sda1.SelectCommand.Parameters.AddWithValue("@email", dummyMailId);
+                                        sda1.SelectCommand.Parameters.AddWithValue("@email", ToMailId);
                                         DataTable DeviceDT = new DataTable();
                                         sda1.Fill(DeviceDT);
 
@@ -169,9 +169,9 @@ namespace AutoReminderforReportingManager
                                                     onlineDevices += dr["DeviceSName"].ToString() + ",";
                                                 }
                                             }
-                                            catch (Exception ad)
+                                            catch (Exception ex)
                                             {
-                                                WriteToLogFile(ad.Message);
+                                                WriteToLogFile(ex.Message);
                                             }
                                         }
                                         using (OleDbDataAdapter sdm1 = new OleDbDataAdapter("select * from MailDetails", conn))
@@ -190,13 +190,13 @@ namespace AutoReminderforReportingManager
                                             }
 
                                             string BodyContent = "Offline Devices" + Environment.NewLine + offlineDevices + Environment.NewLine + Environment.NewLine + " Online Devices " + Environment.NewLine + onlineDevices + Environment.NewLine;
-                                            string Saadad = "";
+                                            string MailStatus = "";
                                             if (offlineDevices.Trim() != "")
                                             {
-                                                Saadad = SendmailString(dtMaildt.Rows[0]["email"].ToString(), dtMaildt.Rows[0]["SMTPHost"].ToString(), Convert.ToInt16(dtMaildt.Rows[0]["Port"]), Convert.ToBoolean(dtMaildt.Rows[0]["EnableSSL"]), dtMaildt.Rows[0]["SMTPUserName"].ToString(), Decrypt(dtMaildt.Rows[0]["SMTPPassword"].ToString()), dummyMailId, "Biometrics Devices Status", BodyContent);
+                                                MailStatus = SendmailString(dtMaildt.Rows[0]["email"].ToString(), dtMaildt.Rows[0]["SMTPHost"].ToString(), Convert.ToInt16(dtMaildt.Rows[0]["Port"]), Convert.ToBoolean(dtMaildt.Rows[0]["EnableSSL"]), dtMaildt.Rows[0]["SMTPUserName"].ToString(), Decrypt(dtMaildt.Rows[0]["SMTPPassword"].ToString()), ToMailId, "Biometrics Devices Status", BodyContent);
                                             }
 
-                                            WriteToLogFileSuccess(Saadad);
+                                            WriteToLogFileSuccess(MailStatus);
                                         }
 
                                     }
@@ -211,9 +211,9 @@ namespace AutoReminderforReportingManager
                     conn.Close();
                 }
             }
-            catch (Exception xc)
+            catch (Exception ex)
             {
-                WriteToLogFile(xc.Message);
+                WriteToLogFile(ex.Message);
             }
         }
 
@@ -254,8 +254,8 @@ namespace AutoReminderforReportingManager
 
             ICryptoTransform ct = des.CreateDecryptor();
 
-            byte[] DecryptedByteArr = Convert.FromBase64String(strDecrypt.Replace(" ", "+"));
-            return Encoding.UTF8.GetString(ct.TransformFinalBlock(DecryptedByteArr, 0, DecryptedByteArr.Length));
+            byte[] EncryptedByteArr = Convert.FromBase64String(strDecrypt.Replace(" ", "+"));
+            return Encoding.UTF8.GetString(ct.TransformFinalBlock(EncryptedByteArr, 0, EncryptedByteArr.Length));
         }
 
         public static string SendmailString(string FromMailId, string SMTPHost, int Port, bool EnableSSL, string SMTPUserName, string SMTPPassword, string toMailId, string Subject, string BodyContent, bool IsHTML = false, bool IsHighPriority = false)
