@@ -89,7 +89,7 @@ namespace AutoReminderforReportingManager
                         string BodyTemplate = managerReminderDetailsObj.ManagerReminderBody.Replace("\n", "<br>") + "<br><br>" + Signature;
                         WriteLog("BodyTemplate - " + BodyTemplate);
 
-                        CommonFunction.SendmailString_Async(maildetailObj.email, maildetailObj.SMTPHost, Convert.ToInt16(maildetailObj.Port), Convert.ToBoolean(maildetailObj.EnableSSL), maildetailObj.SMTPUserName, maildetailObj.SMTPPassword, ToMailId,
+                        CommonFunction.SendmailString_Async(maildetailObj.email, maildetailObj.SMTPHost, Convert.ToInt16(maildetailObj.Port), maildetailObj.EnableSSL, maildetailObj.SMTPUserName, maildetailObj.SMTPPassword, ToMailId,
                             managerReminderDetailsObj.ManagerReminderSubject.Replace("$$EmployeeCode$$", dr["EmployeeCode"].ToString()).Replace("$$EmployeeName$$", dr["EmployeeName"].ToString()), BodyTemplate, true);
 
                         WriteLog("Mail Sent to - " + ToMailId);
@@ -278,17 +278,16 @@ namespace AutoReminderforReportingManager
                 smtp.Credentials = myNetworkCredentialObj;
                 System.Net.Mail.MailMessage objMailMessage = new System.Net.Mail.MailMessage(FromMailId, toMailId);
 
-                System.Net.Mail.MailMessage objMailMessageTo = objMailMessage;
-                objMailMessageTo.Subject = Subject;
-                objMailMessageTo.Body = BodyContent;
-                objMailMessageTo.IsBodyHtml = IsHTML;
+                objMailMessage.Subject = Subject;
+                objMailMessage.Body = BodyContent;
+                objMailMessage.IsBodyHtml = IsHTML;
                 if (IsHighPriority)
                 {
-                    objMailMessageTo.Priority = System.Net.Mail.MailPriority.High;
+                    objMailMessage.Priority = System.Net.Mail.MailPriority.High;
                 }
                 else
                 {
-                    objMailMessageTo.Priority = System.Net.Mail.MailPriority.Normal;
+                    objMailMessage.Priority = System.Net.Mail.MailPriority.Normal;
                 }
                 smtp.Send(objMailMessage);
                 objMailMessage.Dispose();
@@ -324,7 +323,7 @@ namespace AutoReminderforReportingManager
                 EncryptData = filelines[8];
                 Password = filelines[9];
             }
-            catch (Exception e) { }
+            catch (Exception) { }
 
             if (ServerPath == "")
             {
@@ -366,8 +365,8 @@ namespace AutoReminderforReportingManager
             }
             else
             {
-                string Server = dataSource.Split(':')[0].ToString();
-                string Port = dataSource.Split(':')[1].ToString();
+                string Server = dataSource.Split(':')[0];
+                string Port = dataSource.Split(':')[1];
                 connectionString = "Provider=MSDAORA.1;" +
                                         "Data Source=(DESCRIPTION = " +
                                         "(ADDRESS_LIST = " +
@@ -403,7 +402,7 @@ namespace AutoReminderforReportingManager
                             string DeviceSerialNumber = "0";
                             try
                             {
-                                DeviceSerialNumber = Convert.ToString((dr["SerialNumber"]));
+                                DeviceSerialNumber = Convert.ToString(dr["SerialNumber"]);
 
                                 string DeviceCommandDownload = "REBOOT";
                                 string strInsert = "Insert into DeviceCommands(Title,DeviceCommand,SerialNumber,Status,CreationDate,ExecutionDate) values('" + DeviceTitle + "','" + DeviceCommandDownload + "',?,'Pending','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','1900-01-01')";
@@ -422,10 +421,10 @@ namespace AutoReminderforReportingManager
                                     }
                                 }
                             }
-                            catch (Exception dt) { }
+                            catch (Exception) { }
 
                         }
-                        catch (Exception dt) { }
+                        catch (Exception) { }
                     }
 
                     using (OleDbCommand cmd = new OleDbCommand("Delete from DeviceCommands where Title = '" + DeviceTitle + "' and Status='Success'", conn))
@@ -458,7 +457,7 @@ namespace AutoReminderforReportingManager
                             string DeviceSerialNumber = "0";
                             try
                             {
-                                DeviceSerialNumber = Convert.ToString((dr["SerialNumber"]));
+                                DeviceSerialNumber = Convert.ToString(dr["SerialNumber"]);
 
                                 string DeviceCommandDownload = "CHECK";
                                 string strInsert = "Insert into DeviceCommands(Title,DeviceCommand,SerialNumber,Status,CreationDate,ExecutionDate) values('" + DeviceTitle + "','" + DeviceCommandDownload + "',?,'Pending','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','1900-01-01')";
@@ -477,10 +476,10 @@ namespace AutoReminderforReportingManager
                                     }
                                 }
                             }
-                            catch (Exception dt) { }
+                            catch (Exception) { }
 
                         }
-                        catch (Exception dt) { }
+                        catch (Exception) { }
                     }
 
                     using (OleDbCommand cmd = new OleDbCommand("Delete from DeviceCommands where Title = '" + DeviceTitle + "' and Status='Success'", conn))
